@@ -374,7 +374,7 @@ namespace Cars
             // AlphaByte is the overlay's opacity, and 0 means no overlay. During the fade-in it is
             // (1 - fadeLevel) * 255, so a fadeLevel of 0.25 gives 191. The fade-out test comes
             // second and wins, so a fadeOutLevel of 0.4 gives 153.
-            byte AlphaByte = 0;
+            int AlphaByte = 0;
 
             if (fadeLevel < 1)
             {

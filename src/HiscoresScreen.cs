@@ -358,7 +358,7 @@ namespace Cars
             // AlphaByte fades the header image. It is fadeLevel * 255 while fading in, so 0.5
             // gives 127, and fadeOutLevel * 255 once B has set that below 10, with the later test
             // taking over. The score rows are always drawn at full opacity.
-            byte AlphaByte = 255;
+            int AlphaByte = 255;
             if (fadeLevel < 1)
             {
                 AlphaByte = (byte)((float)fadeLevel / 1 * 255);

@@ -129,7 +129,7 @@ namespace Cars
                 // rather than over the background.
                 spriteBatch.Draw(images[stage - 1], rectangle, whiteColor);
             }
-            byte bAlpha = (byte)(alpha * 255.0f);
+            int bAlpha = (byte)(alpha * 255.0f);
             Color fadeColor = new Color(255, 255, 255, bAlpha);
             spriteBatch.Draw(images[stage], rectangle, fadeColor);
             float timeFloat = (float)gameTime.ElapsedGameTime.TotalSeconds;

@@ -12,8 +12,6 @@ using Microsoft.Xna.Framework.Media;
 
 using FarseerPhysics.Dynamics; // Farseer
 using FarseerPhysics.Factories; // Farseer
-using FarseerPhysics.Collision; // Farseer
-using FarseerPhysics.Collision.Shapes; // Farseer
 using FarseerPhysics.Common; // Farseer
 using FarseerPhysics.Dynamics.Contacts; // Farseer
 

@@ -344,7 +344,7 @@ namespace Cars
             {
                 return;
             }
-            byte alpha = 0;
+            int alpha = 0;
             if (fadeLevel < 1f)
             {
                 alpha = (byte)((1f - fadeLevel) / 1f * 255f); // fade in

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using FarseerPhysics;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts;
 using FarseerPhysics.Dynamics.Joints;
@@ -297,21 +296,21 @@ namespace Cars
 
             if (XInputHelper.GamePads[G.ControllerIdx].APressed)
             {
-                hintPop.PassButtonPress(Buttons.A, gameTime);
+                hintPop.PassButtonPress(Button.ButtonType_A, gameTime);
                 currentColorSwitch = 1;
                 if (hintPop == null)
                     return;
             }
             if (XInputHelper.GamePads[G.ControllerIdx].XPressed)
             {
-                hintPop.PassButtonPress(Buttons.X, gameTime);
+                hintPop.PassButtonPress(Button.ButtonType_X, gameTime);
                 currentColorSwitch = 2;
                 if (hintPop == null)
                     return;
             }
             if (XInputHelper.GamePads[G.ControllerIdx].BPressed)
             {
-                hintPop.PassButtonPress(Buttons.B, gameTime);
+                hintPop.PassButtonPress(Button.ButtonType_B, gameTime);
                 currentColorSwitch = 0;
                 if (hintPop == null)
                     return;
@@ -347,7 +346,7 @@ namespace Cars
             }
             if (XInputHelper.GamePads[G.ControllerIdx].APressed)
             {
-                retryPop.PassButtonPress(Buttons.A, gameTime);
+                retryPop.PassButtonPress(Button.ButtonType_A, gameTime);
             }
         }
 
@@ -496,7 +495,7 @@ namespace Cars
                     return;
                 }
                 this.hintPop = new HintPopup(Images.HintBackground, hint.Type);
-                this.hintPop.AddText(hint.Text);
+                this.hintPop.AddText(hint.Text, 0);
                 this.hintPop.PressTimer = hint.PressTimer;
             }
         }
@@ -868,13 +867,13 @@ namespace Cars
                 {
                     batch.Draw(Images.BlankBlack, fade, new Color(255, 255, 255, 255));
                     float factor = ((fadeIn - 0.5f) / 0.5f);
-                    byte col = (byte)(255.0f * factor);
+                    int col = (byte)(255.0f * factor);
                     batch.Draw(Images.LoadingScreen, fade, new Color(255, 255, 255, col));
                 }
                 else
                 {
                     float factor = (fadeIn / 0.5f);
-                    byte col = (byte)(255.0f * factor);
+                    int col = (byte)(255.0f * factor);
                     batch.Draw(Images.BlankBlack, fade, new Color(255, 255, 255, col));
                 }
             }

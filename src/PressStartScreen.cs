@@ -121,7 +121,7 @@ namespace Cars
 
         public override void Draw(GameTime gameTime)
         {
-            byte alpha = 255;
+            int alpha = 255;
             if (fadeLevel < 1f)
             {
                 alpha = (byte)((fadeLevel / 1f) * 255f); // fade in
