@@ -3,6 +3,8 @@
  * text in its window until Escape or Back is pressed.
  */
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -19,6 +21,10 @@ namespace Cars
         public CrashDebugGame(Exception exception)
         {
             this.exception = exception;
+            // MonoGame queues the crashed game's GL context for deletion on the next frame, but its
+            // window and display are gone by then, and deleting it would fault: drop the queue.
+            FieldInfo queued = typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.NonPublic | BindingFlags.Static);
+            ((List<IntPtr>)queued.GetValue(null)).Clear();
             graphics = new GraphicsDeviceManager(this);
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;

@@ -47,6 +47,20 @@ namespace Cars.Tests
                 game.RunOneFrame();
         }
 
+        // The game as Press Start leaves it: the first pad chosen, the storage device selected and
+        // the saves loaded, at the front end.
+        public static G StartAtFrontEnd()
+        {
+            G game = new G();
+            HoldKeys();
+            game.bRunLogo = false;
+            game.RunOneFrame();
+            G.ControllerIdx = PlayerIndex.One;
+            game.SelectDevice();
+            game.RunOneFrame();
+            return game;
+        }
+
         public static object Private(object target, string name)
         {
             return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
