@@ -63,10 +63,9 @@ namespace Cars.Tests
         [Fact]
         public void PlacementsTraceTheirTexturesIntoPhysicsUnitsAndAreFoundByKeyColour()
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            using (G game = new G())
+            TestSetup.OnGameThread(() =>
             {
-                game.RunOneFrame();
+                G game = TestSetup.Game;
 
                 PhysicsInfo crate = (PhysicsInfo)G.GameSettings.FindPlacement(new Color(255, 128, 0, 255));
                 Assert.Equal(PlacementInfo.TYPE_PHYSICS, crate.TYPE);
@@ -89,7 +88,7 @@ namespace Cars.Tests
                 Assert.Equal(new Vector2(240, 0), follower.VECTOR_PARAMETER);
                 Assert.NotEmpty(follower.COLLISION);
                 Assert.Null(G.GameSettings.FindPlacement(Color.Black));
-            }
+            });
         }
 
         private static int Field(object target, string name)

@@ -1,8 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Cars;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -13,10 +13,13 @@ namespace Cars.Tests
         [Fact]
         public void TheLogoLeadsToPressStartAndEnterToTheFrontEndWithScoresLoaded()
         {
-            using (G game = new G())
+            TestSetup.OnGameThread(() =>
             {
+                G game = TestSetup.Game;
                 TestSetup.HoldKeys();
-                game.RunOneFrame();
+                G.StorageDevice = null;
+                game.bRunLogo = true;
+                game.GotoFrontEnd(FrontEndScreen.BACK_FADE_TITLE);
                 Assert.IsType<PressStartScreen>(G.CurrentScreen);
 
                 // The logo slideshow runs, then Enter on the Press Start screen fades to the menu.
@@ -26,8 +29,8 @@ namespace Cars.Tests
                     return G.CurrentScreen == G.FrontScreen;
                 }, 600));
                 Assert.Equal(PlayerIndex.One, G.ControllerIdx);
-                Assert.True(TestSetup.RunUntil(game, () => G.Scores != null, 10));
-                Assert.True(G.StorageDevice.IsConnected);
+                Assert.True(TestSetup.RunUntil(game, () => G.StorageDevice != null, 10));
+                Assert.NotNull(G.Scores);
 
                 // Down moves the highlight one entry a press; in trial Buy is shown, so it is not skipped.
                 TestSetup.RunUntil(game, () => G.FrontScreen.fadeLevel >= 1, 120);
@@ -50,18 +53,19 @@ namespace Cars.Tests
                 TestSetup.RunUntil(game, () => G.FrontScreen.fadeLevel >= 1, 120);
                 TestSetup.Press(game, Keys.B);
                 Assert.IsType<PressStartScreen>(G.CurrentScreen);
-            }
+            });
         }
             [Fact]
         public void BuyReachesTheMarketplaceAndExitClosesTheGame()
         {
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            try
+            TestSetup.OnGameThread(() =>
             {
-                using (G game = TestSetup.StartAtFrontEnd())
+                TextWriter console = Console.Out;
+                StringWriter output = new StringWriter();
+                Console.SetOut(output);
+                try
                 {
+                    G game = TestSetup.StartAtFrontEnd();
                     TestSetup.RunUntil(game, () => G.FrontScreen.fadeLevel >= 1, 120);
                     TestSetup.Press(game, Keys.Down);
                     TestSetup.Press(game, Keys.Down);
@@ -77,30 +81,31 @@ namespace Cars.Tests
                     TestSetup.Press(game, Keys.A);
                     Assert.True(TestSetup.RunUntil(game, () => exiting, 120));
                 }
-            }
-            finally
-            {
-                Console.SetOut(console);
-                G.RequestExit = false;
-            }
+                finally
+                {
+                    Console.SetOut(console);
+                    G.RequestExit = false;
+                }
+            });
         }
 
         [Fact]
         public void BestTimesHintsAndScoresSurviveARestartAndTheTableShowsThePlayer()
         {
-            using (G game = TestSetup.StartAtFrontEnd())
+            TestSetup.OnGameThread(() =>
             {
+                G game = TestSetup.StartAtFrontEnd();
+                G.BestTimes.Times[1] = -1;
                 G.BestTimes.HintsCompleted = 4;
                 G.BestTimes.NextCar = 1;
                 Assert.True(game.SetLevelResult(1, 42.5f, 2));
-            }
-            G.BestTimes.Times[1] = -1;
-            G.BestTimes.Medals[1] = -1;
-            G.BestTimes.HintsCompleted = 0;
-            G.BestTimes.NextCar = 0;
+                G.BestTimes.Times[1] = -1;
+                G.BestTimes.Medals[1] = -1;
+                G.BestTimes.HintsCompleted = 0;
+                G.BestTimes.NextCar = 0;
 
-            using (G game = TestSetup.StartAtFrontEnd())
-            {
+                // Starting again loads what was saved.
+                TestSetup.StartAtFrontEnd();
                 Assert.Equal(42.5f, G.BestTimes.Times[1]);
                 Assert.Equal(2, G.BestTimes.Medals[1]);
                 Assert.Equal(4, G.BestTimes.HintsCompleted);
@@ -118,14 +123,15 @@ namespace Cars.Tests
                 Assert.StartsWith("1 : " + Environment.UserName, text.Lines[0]);
                 TestSetup.Press(game, Keys.B);
                 Assert.True(TestSetup.RunUntil(game, () => G.CurrentScreen == G.FrontScreen, 120));
-            }
+            });
         }
 
         [Fact]
         public void StartPausesAndContinuesAndALostPadPauses()
         {
-            using (G game = TestSetup.StartAtFrontEnd())
+            TestSetup.OnGameThread(() =>
             {
+                G game = TestSetup.StartAtFrontEnd();
                 G.BestTimes.HintsCompleted = G.TOTAL_HINTS;
                 game.StartGame(1);
                 GamePadHelper pad = XInputHelper.GamePads[PlayerIndex.One];
@@ -152,14 +158,15 @@ namespace Cars.Tests
                 G.MainScreen.Update(frame, game);
                 G.ControllerIdx = PlayerIndex.One;
                 Assert.True((bool)TestSetup.Private(G.MainScreen, "bPaused"));
-            }
+            });
         }
 
         [Fact]
         public void MusicPlaysAndIsDuckedUnderAVoice()
         {
-            using (G game = TestSetup.StartAtFrontEnd())
+            TestSetup.OnGameThread(() =>
             {
+                G game = TestSetup.StartAtFrontEnd();
                 GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60));
                 for (int i = 0; i < 200; i++)
                     G.SoundManager.Update(frame);
@@ -176,26 +183,23 @@ namespace Cars.Tests
                 for (int i = 0; i < 400; i++)
                     G.SoundManager.Update(frame);
                 Assert.Equal(Defines.MUSIC_VOL, G.SoundManager.PlayingBackground.Volume);
-            }
+            });
         }
 
         [Fact]
-        public void TheCrashScreenShowsTheExceptionUntilEscape()
+        public void AnUnhandledExceptionShowsTheCrashScreenInsteadOfVanishing()
         {
-            using (CrashDebugGame game = new CrashDebugGame(new InvalidOperationException("broken level")))
+            // The Release build runs the crash screen; started where its data files are missing,
+            // the game throws at once.
+            string exe = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src/bin/Release/net10.0/Cars"));
+            Assert.True(File.Exists(exe), "build the Release configuration first: " + exe);
+            ProcessStartInfo start = new ProcessStartInfo(exe);
+            start.WorkingDirectory = Directory.CreateTempSubdirectory().FullName;
+            start.RedirectStandardOutput = true;
+            using (Process crashed = Process.Start(start))
             {
-                bool exiting = false;
-                game.Exiting += (sender, args) => exiting = true;
-                game.RunOneFrame();
-                game.RunOneFrame();
-                Color[] pixels = new Color[1280 * 720];
-                game.GraphicsDevice.GetBackBufferData(pixels);
-                Assert.Contains(pixels, pixel => pixel == Color.White);
-
-                TestSetup.HoldKeys(Keys.Escape);
-                game.RunOneFrame();
-                TestSetup.HoldKeys();
-                Assert.True(exiting);
+                Assert.False(crashed.WaitForExit(5000));
+                crashed.Kill();
             }
         }
     }

@@ -85,8 +85,8 @@ namespace Cars.Tests
             SignedInGamer us = Gamer.SignedInGamers[PlayerIndex.One];
             TopScoreListContainer first = new TopScoreListContainer(1, 100);
             TopScoreListContainer second = new TopScoreListContainer(1, 100);
-            OnlineDataSyncManager firstManager = new OnlineDataSyncManager(7, new Game());
-            OnlineDataSyncManager secondManager = new OnlineDataSyncManager(7, new Game());
+            OnlineDataSyncManager firstManager = new OnlineDataSyncManager(7, TestSetup.Game);
+            OnlineDataSyncManager secondManager = new OnlineDataSyncManager(7, TestSetup.Game);
             first.addEntry(LIST, new TopScoreEntry(us.Gamertag, 100, true), firstManager);
             first.addEntry(LIST, new TopScoreEntry("unshared", 200, false), firstManager);
             second.addEntry(LIST, new TopScoreEntry("bob", 300, true), secondManager);

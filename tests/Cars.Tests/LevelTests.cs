@@ -30,9 +30,10 @@ namespace Cars.Tests
 
         static G Start()
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            G game = new G();
-            game.RunOneFrame();
+            G game = TestSetup.StartAtFrontEnd();
+            // As the level select does before it starts a level.
+            game.FinalChallengeLevel = 0;
+            game.FinalChallengeTime = 0;
             for (int i = 0; i < G.BestTimes.Times.Length; i++)
             {
                 G.BestTimes.Times[i] = 0;
@@ -80,8 +81,9 @@ namespace Cars.Tests
         [Fact]
         public void LevelOneDrivesThroughItsHintsToTheFinishAndEarnsTheMedalItsTimesGive()
         {
-            using (G game = Start())
+            TestSetup.OnGameThread(() =>
             {
+                G game = Start();
                 G.BestTimes.HintsCompleted = 0;
                 game.StartGame(1);
                 object level = Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(Private(G.MainScreen, "levels"));
@@ -97,18 +99,19 @@ namespace Cars.Tests
                 int medal = time < medalTimes[2] ? 3 : time < medalTimes[1] ? 2 : time < medalTimes[0] ? 1 : 0;
                 Assert.Equal(medal, G.BestTimes.Medals[0]);
                 Assert.True(medal > 0);
-            }
+            });
         }
 
         [Fact]
         public void PaidLevelsAndTheFinalChallengeReachTheirFinish()
         {
-            FieldInfo trial = typeof(Guide).GetField("isTrialMode", BindingFlags.NonPublic | BindingFlags.Static);
-            trial.SetValue(null, false);
-            try
+            TestSetup.OnGameThread(() =>
             {
-                using (G game = Start())
+                FieldInfo trial = typeof(Guide).GetField("isTrialMode", BindingFlags.NonPublic | BindingFlags.Static);
+                trial.SetValue(null, false);
+                try
                 {
+                    G game = Start();
                     G.BestTimes.HintsCompleted = 10;
                     foreach (int level in new[] { 2, 4, 5, 6, 7 })
                     {
@@ -125,18 +128,19 @@ namespace Cars.Tests
                     Assert.Equal(7, G.TheGame.FinalChallengeLevel);
                     Assert.True(G.BestTimes.Times[7] > 0);
                 }
-            }
-            finally
-            {
-                trial.SetValue(null, true);
-            }
+                finally
+                {
+                    trial.SetValue(null, true);
+                }
+            });
         }
 
         [Fact]
         public void LevelThreePlacesItsObjectsAndTheEnemiesMoveShootAndFallToRockets()
         {
-            using (G game = Start())
+            TestSetup.OnGameThread(() =>
             {
+                G game = Start();
                 G.BestTimes.HintsCompleted = 13;
                 game.StartGame(3);
                 Drive(game, 3, () => G.MainScreen.PlayerCar.Position.X > 470, 60 * 30);
@@ -173,14 +177,15 @@ namespace Cars.Tests
                 }
                 Assert.Null(enemies[0].PhysicsBody);
                 Assert.Null(enemies[1].PhysicsBody);
-            }
+            });
         }
 
         [Fact]
         public void OnlyTheBridgesColourHoldsTheCarAndAFallRespawnsItAtTheStart()
         {
-            using (G game = Start())
+            TestSetup.OnGameThread(() =>
             {
+                G game = Start();
                 G.BestTimes.HintsCompleted = 13;
                 // Red over the green bridge of screen 2 falls through and starts again.
                 game.StartGame(1);
@@ -203,14 +208,15 @@ namespace Cars.Tests
                 }
                 Assert.True(G.MainScreen.PlayerCar.Position.X >= 400);
                 Assert.True(G.MainScreen.PlayerCar.Position.Y < 60);
-            }
+            });
         }
 
         [Fact]
         public void AWheelBrokenForLongerThanItsResetTimeRespawnsTheCar()
         {
-            using (G game = Start())
+            TestSetup.OnGameThread(() =>
             {
+                G game = Start();
                 game.StartGame(1);
                 Car car = G.MainScreen.PlayerCar;
                 // The chassis torn 120 units from its wheels: broken, but not yet for a whole second.
@@ -219,14 +225,15 @@ namespace Cars.Tests
                 Assert.Equal(200f, car.Position.X);
                 car.CheckBroken(0.6f);
                 Assert.Equal(new Vector2(80, 18), car.Position);
-            }
+            });
         }
 
         [Fact]
         public void ScreensAreAddedAheadOfTheCarAndRemovedBehindIt()
         {
-            using (G game = Start())
+            TestSetup.OnGameThread(() =>
             {
+                G game = Start();
                 game.StartGame(1);
                 object level = Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(Private(G.MainScreen, "levels"));
                 LevelLayer[] layers = (LevelLayer[])level.GetType().GetProperty("Layers").GetValue(level);
@@ -243,14 +250,15 @@ namespace Cars.Tests
                 Assert.True(added[7]);
                 layers[0].CheckScreenAddRemove(1300);
                 Assert.False(added[7]);
-            }
+            });
         }
 
         [Fact]
         public void HitsCostHealthUntilTheEnemyExplodesAndTheCarRespawns()
         {
-            using (G game = Start())
+            TestSetup.OnGameThread(() =>
             {
+                G game = Start();
                 game.StartGame(3);
                 Enemy enemy = new Enemy();
                 enemy.Setup((EnemyInfo)G.GameSettings.FindPlacement(new Color(255, 0, 255, 255)), new Vector2(300, 30));
@@ -272,7 +280,7 @@ namespace Cars.Tests
                 Assert.Equal(300f, car.Position.X);
                 car.HitByProjectile(rocket);
                 Assert.Equal(80f, car.Position.X);
-            }
+            });
         }
     }
 }
