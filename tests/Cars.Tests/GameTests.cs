@@ -42,6 +42,11 @@ namespace Cars.Tests
                 TestSetup.Press(game, Keys.Up);
                 Assert.Equal(0, TestSetup.Private(G.FrontScreen, "currentSelected"));
 
+                // X clears the hint progress.
+                G.BestTimes.HintsCompleted = 3;
+                TestSetup.Press(game, Keys.X);
+                Assert.Equal(0, G.BestTimes.HintsCompleted);
+
                 // New Game opens the level select.
                 TestSetup.Press(game, Keys.A);
                 Assert.True(TestSetup.RunUntil(game, () => G.CurrentScreen is LevelSelectScreen, 120));
