@@ -73,10 +73,6 @@ namespace Cars.Tests
             }
         }
 
-        static object Private(object target, string name)
-        {
-            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-        }
 
         [Fact]
         public void LevelOneDrivesThroughItsHintsToTheFinishAndEarnsTheMedalItsTimesGive()
@@ -86,7 +82,7 @@ namespace Cars.Tests
                 G game = Start();
                 G.BestTimes.HintsCompleted = 0;
                 game.StartGame(1);
-                object level = Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(Private(G.MainScreen, "levels"));
+                object level = TestSetup.Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(TestSetup.Private(G.MainScreen, "levels"));
                 float[] medalTimes = (float[])level.GetType().GetProperty("MedalTimes").GetValue(level);
                 Assert.True(medalTimes[0] > medalTimes[1] && medalTimes[1] > medalTimes[2]);
 
@@ -144,12 +140,12 @@ namespace Cars.Tests
                 G.BestTimes.HintsCompleted = 13;
                 game.StartGame(3);
                 Drive(game, 3, () => G.MainScreen.PlayerCar.Position.X > 470, 60 * 30);
-                object level = Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(Private(G.MainScreen, "levels"));
+                object level = TestSetup.Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(TestSetup.Private(G.MainScreen, "levels"));
                 LevelLayer objects = ((LevelLayer[])level.GetType().GetProperty("Layers").GetValue(level))[4];
                 // Screen 2's image holds the crate and screen 4's the floating and the following enemy.
-                Assert.Equal("Physics", ((Placement[])Private(objects, "objectLists"))[2].GetType().Name);
+                Assert.Equal("Physics", ((Placement[])TestSetup.Private(objects, "objectLists"))[2].GetType().Name);
                 Enemy[] enemies = { null, null };
-                for (Placement p = ((Placement[])Private(objects, "objectLists"))[4]; p != null; p = p.Next)
+                for (Placement p = ((Placement[])TestSetup.Private(objects, "objectLists"))[4]; p != null; p = p.Next)
                 {
                     enemies[((Enemy)p).Position.Y < 33 ? 0 : 1] = (Enemy)p;
                 }
@@ -235,9 +231,9 @@ namespace Cars.Tests
             {
                 G game = Start();
                 game.StartGame(1);
-                object level = Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(Private(G.MainScreen, "levels"));
+                object level = TestSetup.Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(TestSetup.Private(G.MainScreen, "levels"));
                 LevelLayer[] layers = (LevelLayer[])level.GetType().GetProperty("Layers").GetValue(level);
-                bool[] added = (bool[])Private(layers[0], "idxAddedToWorld");
+                bool[] added = (bool[])TestSetup.Private(layers[0], "idxAddedToWorld");
                 // At the start (x 80) the screens within 1.5 screens either side are in the world.
                 Assert.Equal(new[] { true, true, true, false }, added[0..4]);
 
