@@ -383,7 +383,7 @@ namespace Cars
             
             if (fadeOutLevel < 1 )
             {
-                AlphaByte = (byte)(((float)(1.0f - fadeOutLevel) / 1.0F * 255));
+                AlphaByte = (int)(((float)(1.0f - fadeOutLevel) / 1.0F * 255));
             }
 
             batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);

@@ -488,7 +488,6 @@ namespace Cars
             catch
             {
                 G.scores = null;
-                return;
             }
             bestTimes.Load();
         }

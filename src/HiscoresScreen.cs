@@ -211,7 +211,7 @@ namespace Cars
                     {
                         // If finding the user's page in the local list throws, the catch falls
                         // back to the top page.
-                        G.Scores.fillPageThatContainsGamertagFromFilteredList((int)FrontEndMenuGame.HighscoreTypes.BEST_OVERALL_TIME, page, us);                        
+                        currentPage = G.Scores.fillPageThatContainsGamertagFromFilteredList((int)FrontEndMenuGame.HighscoreTypes.BEST_OVERALL_TIME, page, us);                        
                     }
                     catch
                     {
@@ -366,7 +366,7 @@ namespace Cars
 
             if (fadeOutLevel < 10)
             {
-                AlphaByte = (byte)((float)fadeOutLevel / 1 * 255);
+                AlphaByte = (int)((float)fadeOutLevel / 1 * 255);
             }
 
             G.Device.Clear(Color.White);

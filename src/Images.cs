@@ -61,6 +61,8 @@ namespace Cars
         public static Texture2D ButtonA;
         public static Texture2D ButtonB;
         public static Texture2D ButtonX;
+        public static Texture2D ButtonY;
+        public static Texture2D ButtonStart;
         public static Texture2D LeftStick;
 
         protected override void LoadContent()
@@ -110,6 +112,8 @@ namespace Cars
             ButtonA = G.TheGame.Content.Load<Texture2D>("HUD/ButtonA");
             ButtonB = G.TheGame.Content.Load<Texture2D>("HUD/ButtonB");
             ButtonX = G.TheGame.Content.Load<Texture2D>("HUD/ButtonX");
+            ButtonY = G.TheGame.Content.Load<Texture2D>("HUD/ButtonY");
+            ButtonStart = G.TheGame.Content.Load<Texture2D>("HUD/ButtonStart");
             LeftStick = G.TheGame.Content.Load<Texture2D>("HUD/LeftStick");
 
             BulletAnims = new Animation[G.GameSettings.NUM_BULLET_TYPES];

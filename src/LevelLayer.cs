@@ -183,7 +183,7 @@ namespace Cars
 			anchorBody[i].CollidesWith = ((Category)Int32.MaxValue);
 			anchorBody[i].Friction = 1.0f;
 			anchorBody[i].Position = new Vector2( 1280.0f * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS *  i, 0.0f );
-			if ( supportsObjects ) AddPlacementObjects(i);
+			if ( supportsObjects && objectLists[i] == null ) AddPlacementObjects(i); // objects stay in the world when the screen goes
 			idxAddedToWorld[i] = true;
 		}
 

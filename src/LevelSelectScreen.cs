@@ -351,7 +351,7 @@ namespace Cars
             }
             if (fadeOutLevel < 1f)
             {
-                alpha = (byte)((1f - fadeOutLevel) / 1f * 255f); // fade out
+                alpha = (int)((1f - fadeOutLevel) / 1f * 255f); // fade out
             }
             batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             if (fadeLevel > 100f)

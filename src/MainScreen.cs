@@ -424,10 +424,9 @@ namespace Cars
                 {
                     // special case, show the hi window - and then go back to main menu (which will stop it....)
                     int medal = 3;
-                    G.TheGame.FinalChallengeTime += goTimer;
                     // process medals here...
                     retryPop = new RetryPopup(Images.RetryBackground, TimeToString(), 0, medal);
-                    bool bHi = G.TheGame.SetLevelResult(7, Convert.ToSingle(G.TheGame.FinalChallengeTime), medal);
+                    bool bHi = G.TheGame.SetLevelResult(7, Convert.ToSingle(G.TheGame.FinalChallengeTime + goTimer), medal);
                     StartParticles(bHi, medal);
                     return;
                 }

@@ -128,7 +128,7 @@ namespace Cars
             }
             if (fadeOutLevel < 10f)
             {
-                alpha = (byte)((fadeOutLevel / 1f) * 255f); // fade out
+                alpha = (int)((fadeOutLevel / 1f) * 255f); // fade out
             }
             batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 

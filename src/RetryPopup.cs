@@ -189,6 +189,8 @@ namespace Cars
                 s = "Gold Medal!";
                 colour = Color.Gold;
             }
+            else if (finished < -1)// not finished level
+                s = "Level Failed!";
 
             spriteBatch.DrawString(Images.FontMenu, s, pos, colour, 0.0f, origin, 1.0f, SpriteEffects.None, 0.5f);
 

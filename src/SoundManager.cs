@@ -199,6 +199,7 @@ namespace Cars
             if (playingVoice != null)
             {
                 playingVoice.Stop();
+                playingVoice.Dispose();
             }
             float vol = 1;
             playingVoice = voices[voiceQueue[0]].CreateInstance();

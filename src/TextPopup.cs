@@ -163,7 +163,7 @@ namespace Cars
                     }
                     else
                     {
-                        y += Images.FontMenu.LineSpacing;
+                        y += Images.FontHint.LineSpacing;
                         if ((textPopupFlags & TextPopupFlags_SelectionSpacing) != 0)
                             y += 5;
                     }
@@ -202,7 +202,7 @@ namespace Cars
                                 }
                                 else
                                 {
-                                    y += Images.FontMenu.LineSpacing;
+                                    y += Images.FontHint.LineSpacing;
                                     if ((textPopupFlags & TextPopupFlags_SelectionSpacing) != 0)
                                         y += 5;
                                 }
@@ -221,9 +221,14 @@ namespace Cars
                             if ((s == "(A)") || (s == "(B)") || (s == "(X)") || (s == "(Y)") || (s == "(START)"))
                             {
                                 // Immovable button
-                                float x = (float)(rectangle.X + 13) + f.MeasureString(lines[thisLine]).Length();
+                                float x = (float)(rectangle.X + 13) + f.MeasureString(lines[thisLine]).X;
                                 Button but = new Button(this);
                                 but.Type = ButtonType_Image;
+                                if (s == "(A)") but.Image = Images.ButtonA;
+                                else if (s == "(B)") but.Image = Images.ButtonB;
+                                else if (s == "(X)") but.Image = Images.ButtonX;
+                                else if (s == "(Y)") but.Image = Images.ButtonY;
+                                else but.Image = Images.ButtonStart;
                                 this.AddButton(but);
                                 but.Position = new Vector2(x, y);
                                 // Four spaces keep room for the icon so the following words do not
@@ -290,8 +295,6 @@ namespace Cars
 
                 for (i = 0; i < numLines; i++)
                 {
-                    textColor = Color.White;
-
                     // Rows never filled stay null and only advance y, which leaves gaps between
                     // sections.
                     if (lines[i] == null)

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Cars;
 using FarseerPhysics.Common;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace Cars.Tests
@@ -88,6 +90,27 @@ namespace Cars.Tests
                 Assert.Equal(new Vector2(240, 0), follower.VECTOR_PARAMETER);
                 Assert.NotEmpty(follower.COLLISION);
                 Assert.Null(G.GameSettings.FindPlacement(Color.Black));
+            });
+        }
+
+        [Fact]
+        public void EachButtonTokenInAPopupsTextFileShowsItsOwnIcon()
+        {
+            TestSetup.OnGameThread(() =>
+            {
+                G game = TestSetup.Game;
+                string file = Path.GetTempFileName();
+                File.WriteAllText(file, "Press (A) or (B) then (X) (Y) and (START)\n");
+                TextPopup popup = new TextPopup();
+                popup.SetWidth(1000);
+                popup.SetNumberOfLines(2);
+                popup.AddTextFrom(file, 0, 0, true);
+                File.Delete(file);
+
+                List<Texture2D> icons = new List<Texture2D>();
+                for (Button button = popup.ButtonList; button != null; button = button.Next)
+                    icons.Add(button.Image);
+                Assert.Equal(new[] { Images.ButtonA, Images.ButtonB, Images.ButtonX, Images.ButtonY, Images.ButtonStart }, icons);
             });
         }
 

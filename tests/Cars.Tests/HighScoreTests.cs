@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Cars;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Cars.Tests
@@ -57,6 +59,39 @@ namespace Cars.Tests
             Assert.Equal("5." + us.Gamertag + ":40 -", Names(page));
             Assert.Equal(1, scores.fillPageThatContainsGamertagFromFullList(LIST, page, "d"));
             Assert.Equal("3.c:20 4.d:30", Names(page));
+        }
+
+        [Fact]
+        public void TheLocalTableOpensOnThePlayersPageAndPagesOnFromIt()
+        {
+            TestSetup.OnGameThread(() =>
+            {
+                G game = TestSetup.StartAtFrontEnd();
+                FieldInfo field = typeof(G).GetField("scores", BindingFlags.NonPublic | BindingFlags.Static);
+                object saved = field.GetValue(null);
+                try
+                {
+                    // Eight better entries put the player at rank 9, on the second page.
+                    TopScoreListContainer scores = new TopScoreListContainer(1, 100);
+                    for (int i = 1; i <= 8; i++)
+                        scores.addEntry(LIST, new TopScoreEntry("other" + i, i, true), null);
+                    scores.addEntry(LIST, new TopScoreEntry(Gamer.SignedInGamers[PlayerIndex.One].Gamertag, 100, true), null);
+                    field.SetValue(null, scores);
+
+                    game.GotoHiscores();
+                    TextPopup text = (TextPopup)TestSetup.Private(G.CurrentScreen, "text");
+                    Assert.StartsWith("8 : other8", text.Lines[0]);
+                    TestSetup.RunUntil(game, () => false, 70);
+                    TestSetup.Press(game, Keys.Up);
+                    Assert.StartsWith("1 : other1", text.Lines[0]);
+                }
+                finally
+                {
+                    // A save that came due meanwhile wrote these entries: the player's own go back.
+                    field.SetValue(null, saved);
+                    game.SaveHighscores();
+                }
+            });
         }
 
         [Fact]

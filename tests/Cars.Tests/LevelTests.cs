@@ -123,6 +123,9 @@ namespace Cars.Tests
                     Drive(game, 3, () => G.BestTimes.Times[7] > 0, 60 * 900);
                     Assert.Equal(7, G.TheGame.FinalChallengeLevel);
                     Assert.True(G.BestTimes.Times[7] > 0);
+                    // The popup and the HUD show the running time that is recorded.
+                    Assert.Equal(G.TimeToString(G.BestTimes.Times[7]), TestSetup.Private(TestSetup.Private(G.MainScreen, "retryPop"), "scoreString"));
+                    Assert.Equal(G.TimeToString(G.BestTimes.Times[7]), G.MainScreen.TimeToString());
                 }
                 finally
                 {
@@ -246,6 +249,17 @@ namespace Cars.Tests
                 Assert.True(added[7]);
                 layers[0].CheckScreenAddRemove(1300);
                 Assert.False(added[7]);
+
+                // A screen that comes back does not place its objects a second time.
+                game.StartGame(3);
+                level = TestSetup.Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(TestSetup.Private(G.MainScreen, "levels"));
+                LevelLayer objects = ((LevelLayer[])level.GetType().GetProperty("Layers").GetValue(level))[4];
+                Placement crate = ((Placement[])TestSetup.Private(objects, "objectLists"))[2];
+                objects.CheckScreenAddRemove(1000);
+                objects.CheckScreenAddRemove(80);
+                Assert.True(((bool[])TestSetup.Private(objects, "idxAddedToWorld"))[2]);
+                Assert.Same(crate, ((Placement[])TestSetup.Private(objects, "objectLists"))[2]);
+                Assert.Null(crate.Next);
             });
         }
 
