@@ -298,14 +298,14 @@ namespace Cars
         }
 
         /// <summary>
-        /// Button 6 sets fadeLevel to 0. That ends the logo branch in Update and Draw and restarts
-        /// the menu fade-in from a full cover.
+        /// The image player's Button.ButtonType_ImageTimer sets fadeLevel to 0. That ends the logo
+        /// branch in Update and Draw and restarts the menu fade-in from a full cover.
         /// </summary>
         public override void ButtonClicked(int button, Messenger clicker)
         {
             switch (button)
             {
-                case 6:
+                case Button.ButtonType_ImageTimer:
                     fadeLevel = 0;
                     break;
                 default:

@@ -3,9 +3,9 @@
  * root, then tells its Messenger it has finished. LoadData reads the list and sets up the first
  * picture. Each Render call draws the current picture and counts its timer down by the frame time,
  * so the sequence only advances while it is rendered. When the timer drops below zero, NextStage
- * moves to the next picture, and after the last one it sends code 6 to the messenger. Pictures
- * flagged as fading over the top are drawn over the previous picture instead of fading in from
- * nothing.
+ * moves to the next picture, and after the last one it sends Button.ButtonType_ImageTimer to the
+ * messenger. Pictures flagged as fading over the top are drawn over the previous picture instead
+ * of fading in from nothing.
  */
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -23,7 +23,7 @@ namespace Cars
     public class ImagePlayer : Popup
     {
         /// <summary>
-        /// Receives ButtonClicked(6, this) once the last picture has finished.
+        /// Receives ButtonClicked(Button.ButtonType_ImageTimer, this) once the last picture has finished.
         /// </summary>
         protected Messenger messageTo;
         protected string imageDirectory;
@@ -58,7 +58,7 @@ namespace Cars
             stage++;
             if( stage >= numImages )
             {
-                messageTo.ButtonClicked(6, this);
+                messageTo.ButtonClicked(Button.ButtonType_ImageTimer, this);
                 return;
             }
             timer = imagesTimes[stage];

@@ -277,10 +277,9 @@ namespace Cars
         // button clicked, either selected, returned by the dialogBox, or asked from a GameButton elsewhere
         public override void ButtonClicked(int button, Messenger clicker)
         {
-            int caseSwitch = button;
-            switch (caseSwitch)
+            switch (button)
             {
-                case 6:
+                case Button.ButtonType_ImageTimer:
                     fadeLevel = 0;
                     break;
             }
