@@ -237,24 +237,24 @@ namespace Cars
             Hints[0].Text = "Welcome to drive fast think faster. You have 3 cars to play with. A red one, a green one and a blue one. You can switch between them using the coloured buttons.";
             Hints[0].Dist = 0.0f;
             Hints[0].PressTimer = 3.0f;
-            Hints[0].Type = 13;
+            Hints[0].Type = Button.ButtonType_VOICE;
 
             Hints[1] = new Hintinfo();
             Hints[1].Text = "Use the left stick to set the throttle of your car.";
             Hints[1].Dist = 0.3f;
             Hints[1].PressTimer = 0.5f;
-            Hints[1].Type = 13;
+            Hints[1].Type = Button.ButtonType_VOICE;
 
 
             Hints[2] = new Hintinfo();
             Hints[2].Text = "Only the green car can drive on the green track. Press the green (A) button to switch to the green car.";
             Hints[2].Dist = 1.8f;
-            Hints[2].Type = 0;
+            Hints[2].Type = Button.ButtonType_A;
 
             Hints[3] = new Hintinfo();
             Hints[3].Text = "Press the red (B) button to drive on the red track.";
             Hints[3].Dist = 3.8f;
-            Hints[3].Type = 3;
+            Hints[3].Type = Button.ButtonType_B;
 
 
 
@@ -263,31 +263,31 @@ namespace Cars
             Hints[4] = new Hintinfo();
             Hints[4].Text = "And press the blue (X) button to drive on the blue track.";
             Hints[4].Dist = 5.8f;
-            Hints[4].Type = 8;
+            Hints[4].Type = Button.ButtonType_X;
 
             Hints[5] = new Hintinfo();
             Hints[5].Text = "Press red, green or blue button to choose a track.";
             Hints[5].Dist = 7.8f;
-            Hints[5].Type = 9;
+            Hints[5].Type = Button.ButtonType_RGB;
 
             Hints[6] = new Hintinfo();
             Hints[6].Text = "Sometimes only one way is a good idea. If you get stuck you can always reverse by using the left stick.";
             Hints[6].Dist = 10.0f;
-            Hints[6].Type = 13;
+            Hints[6].Type = Button.ButtonType_VOICE;
 
             
 
             Hints[7] = new Hintinfo();
             Hints[7].Text = "And sometimes only one way is a bad idea. Press red (B) or blue (X) To avoid the green track";
             Hints[7].Dist = 14.0f;
-            Hints[7].Type = 13;
+            Hints[7].Type = Button.ButtonType_VOICE;
 
             
             Hints[8] = new Hintinfo();
             Hints[8].Text = "Well Thats All You Need To Know About For Now. Good Luck + Fast Driving!";
             Hints[8].PressTimer = 2.0f;
             Hints[8].Dist = 36.0f;
-            Hints[8].Type = 13;
+            Hints[8].Type = Button.ButtonType_VOICE;
             
             
             Hints[9] = new Hintinfo();
@@ -295,26 +295,26 @@ namespace Cars
             Hints[9].PressTimer = 1.0f;
             Hints[9].Level = 2;
             Hints[9].Dist = 0.0f;
-            Hints[9].Type = 0;
+            Hints[9].Type = Button.ButtonType_A;
 
             Hints[10] = new Hintinfo();
             Hints[10].Text = "Press red or blue to drive on the magenta track.";
             Hints[10].Level = 2;
             Hints[10].Dist = 1.8f;
-            Hints[10].Type = 11;
+            Hints[10].Type = Button.ButtonType_RB;
 
             Hints[11] = new Hintinfo();
             Hints[11].Text = "Press blue or green to drive on the cyan track.";
             Hints[11].Level = 2;
             Hints[11].Dist = 3.8f;
-            Hints[11].Type = 12;
+            Hints[11].Type = Button.ButtonType_GB;
 
 
             Hints[12] = new Hintinfo();
             Hints[12].Text = "Press red or green to drive on the yellow track.";
             Hints[12].Level = 2;
             Hints[12].Dist = 5.8f;
-            Hints[12].Type = 10;
+            Hints[12].Type = Button.ButtonType_RG;
         }
 
         public void SelectDevice()

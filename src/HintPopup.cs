@@ -13,21 +13,6 @@ namespace Cars
 {
     public class HintPopup : TextPopup
     {
-        // Hint types; the single button hints use the number of that button.
-        private const int Hint_ButtonA = 0;
-        private const int Hint_LeftStick = 1;
-        private const int Hint_ButtonB = 3;
-        private const int Hint_ButtonX = 8;
-        private const int Hint_All_3 = 9;
-        private const int Hint_For_Heading = 10;
-        private const int Hint_For_Jump = 11;
-        private const int Hint_For_Smash = 12;
-
-        // Pad buttons as passed to PassButtonPress.
-        private const int Pad_A = 0;
-        private const int Pad_B = 3;
-        private const int Pad_X = 8;
-
         private int topheight;
         private Texture2D backPic;
         /// <summary>
@@ -36,8 +21,8 @@ namespace Cars
         /// </summary>
         private float pressTimer;
         /// <summary>
-        /// Either a single pad button number, which the hint waits for directly, or one of the
-        /// combined types 9 to 12.
+        /// A Button type: either a single pad button, which the hint waits for directly, or one of
+        /// the combined types RGB, RG, RB and GB.
         /// </summary>
         private int type;
 
@@ -65,7 +50,7 @@ namespace Cars
             if (pressTimer > 0)
                 return false;
 
-            if ((type == Hint_LeftStick) && (!bRight))
+            if ((type == Button.ButtonType_LeftStick) && (!bRight))
             {
                 // If left thumbstick has been used...
                 if ((X > 0.8f) || (X < -0.8f))
@@ -93,33 +78,33 @@ namespace Cars
                 return base.PassButtonPress(button, gameTime);
             }
 
-            // Combined hints accept any one of the buttons whose icons they show: type 9 takes A,
-            // B or X, type 10 takes A or B, type 11 takes B or X, and type 12 takes A or X.
+            // Combined hints accept any one of the buttons whose icons they show: RGB takes A, B
+            // or X, RG takes A or B, RB takes B or X, and GB takes A or X.
             switch (type)
             {
-                case Hint_All_3:
-                    if ((button == Pad_A) || (button == Pad_B) || (button == Pad_X))
+                case Button.ButtonType_RGB:
+                    if ((button == Button.ButtonType_A) || (button == Button.ButtonType_B) || (button == Button.ButtonType_X))
                     {
                         G.MainScreen.HintDone();
                         return false;
                     }
                     break;
-                case Hint_For_Heading:
-                    if ((button == Pad_B) || (button == Pad_A))
+                case Button.ButtonType_RG:
+                    if ((button == Button.ButtonType_B) || (button == Button.ButtonType_A))
                     {
                         G.MainScreen.HintDone();
                         return false;
                     }
                     break;
-                case Hint_For_Jump:
-                    if ((button == Pad_B) || (button == Pad_X))
+                case Button.ButtonType_RB:
+                    if ((button == Button.ButtonType_B) || (button == Button.ButtonType_X))
                     {
                         G.MainScreen.HintDone();
                         return false;
                     }
                     break;
-                case Hint_For_Smash:
-                    if ((button == Pad_A) || (button == Pad_X))
+                case Button.ButtonType_GB:
+                    if ((button == Button.ButtonType_A) || (button == Button.ButtonType_X))
                     {
                         G.MainScreen.HintDone();
                         return false;
@@ -127,8 +112,8 @@ namespace Cars
                     break;
             }
 
-            // Single-button hints use the button number as their type. For example, type 3
-            // finishes on a B press, which is button 3.
+            // Single-button hints use the button as their type. For example, ButtonType_B
+            // finishes on a B press.
             if ((type == button) && (pressTimer <= 0))
             {
                 G.MainScreen.HintDone();
@@ -170,7 +155,7 @@ namespace Cars
             // Icons appear only once input is accepted, in step with the timer checks above.
             if (pressTimer <= 0)
             {
-                if (type == Hint_ButtonA)
+                if (type == Button.ButtonType_A)
                 {
                     // Icons are 80 pixels square at y 510; a single icon at x 600 is centred on
                     // 640, the middle of the 1280-wide screen.
@@ -178,19 +163,19 @@ namespace Cars
                     spriteBatch.Draw(Images.ButtonA, rectangle1, new Color(255, 255, 255, 255));
 
                 }
-                if (type == Hint_ButtonB)
+                if (type == Button.ButtonType_B)
                 {
                     Rectangle rectangle1 = new Rectangle(600, 510, 80, 80);
                     spriteBatch.Draw(Images.ButtonB, rectangle1, new Color(255, 255, 255, 255));
 
                 }
-                if (type == Hint_ButtonX)
+                if (type == Button.ButtonType_X)
                 {
                     Rectangle rectangle1 = new Rectangle(600, 510, 80, 80);
                     spriteBatch.Draw(Images.ButtonX, rectangle1, new Color(255, 255, 255, 255));
 
                 }
-                if (type == Hint_All_3)
+                if (type == Button.ButtonType_RGB)
                 {
                     // Three icons at 480, 600 and 720 span 480 to 800, again centred on 640.
                     Rectangle rectangle1 = new Rectangle(480, 510, 80, 80);
@@ -202,7 +187,7 @@ namespace Cars
                     rectangle1 = new Rectangle(720, 510, 80, 80);
                     spriteBatch.Draw(Images.ButtonX, rectangle1, new Color(255, 255, 255, 255));
                 }
-                if (type == Hint_For_Heading)
+                if (type == Button.ButtonType_RG)
                 {
                     // Two icons at 540 and 660 span 540 to 740, centred on 640.
                     Rectangle rectangle1 = new Rectangle(540, 510, 80, 80);
@@ -211,7 +196,7 @@ namespace Cars
                     rectangle1 = new Rectangle(660, 510, 80, 80);
                     spriteBatch.Draw(Images.ButtonA, rectangle1, new Color(255, 255, 255, 255));
                 }
-                if (type == Hint_For_Jump)
+                if (type == Button.ButtonType_RB)
                 {
                     Rectangle rectangle1 = new Rectangle(540, 510, 80, 80);
                     spriteBatch.Draw(Images.ButtonB, rectangle1, new Color(255, 255, 255, 255));
@@ -219,7 +204,7 @@ namespace Cars
                     rectangle1 = new Rectangle(660, 510, 80, 80);
                     spriteBatch.Draw(Images.ButtonX, rectangle1, new Color(255, 255, 255, 255));
                 }
-                if (type == Hint_For_Smash)
+                if (type == Button.ButtonType_GB)
                 {
                     Rectangle rectangle1 = new Rectangle(540, 510, 80, 80);
                     spriteBatch.Draw(Images.ButtonA, rectangle1, new Color(255, 255, 255, 255));
@@ -227,7 +212,7 @@ namespace Cars
                     rectangle1 = new Rectangle(660, 510, 80, 80);
                     spriteBatch.Draw(Images.ButtonX, rectangle1, new Color(255, 255, 255, 255));
                 }
-                if (type == Hint_LeftStick)
+                if (type == Button.ButtonType_LeftStick)
                 {
                     Rectangle rectangle1 = new Rectangle(600, 510, 80, 80);
                     spriteBatch.Draw(Images.LeftStick, rectangle1, new Color(255, 255, 255, 255));

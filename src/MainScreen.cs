@@ -488,7 +488,7 @@ namespace Cars
             {
                 G.SoundManager.RequestVoice(G.BestTimes.HintsCompleted);
                 G.SoundManager.ReduceVolFor(7);
-                if (hint.Type == 13) // the last one - which really is just the controller diagram thing.
+                if (hint.Type == Button.ButtonType_VOICE) // the last one - which really is just the controller diagram thing.
                 {
                     HintDone();
                     return;

@@ -14,7 +14,7 @@ using Microsoft.Xna.Framework.Input;
 namespace Cars
 {
     /// <summary>
-    /// Plain data holder. Type defaults to 0, the value HintPopup treats as the A-button hint, and
+    /// Plain data holder. Type defaults to Button.ButtonType_A, the A-button hint, and
     /// PressTimer defaults to the same 0.1 s input delay HintPopup uses.
     /// </summary>
     public class Hintinfo
@@ -30,7 +30,7 @@ namespace Cars
             Text = "";
             Dist = 0;
             Level = 1;
-            Type = 0;
+            Type = Button.ButtonType_A;
             PressTimer = 0.1f;
         }
     }
@@ -39,11 +39,6 @@ namespace Cars
     // You can pass button presses and a 'render' function
     public class Popup : Messenger
     {
-        // Button types used by the popups.
-        protected const int ButtonType_LeftStick = 1;
-        protected const int ButtonType_RightStick = 2;
-        protected const int ButtonType_Image = 7;
-
         /// <summary>
         /// Screen-space area for the popup; subclasses read it for the wrapping width and the text
         /// origin.
@@ -144,7 +139,7 @@ namespace Cars
                 // otherwise end the loop after the first deletion.
                 Button next = but.Next;
 
-                if (but.Type != ButtonType_Image)
+                if (but.Type != Button.ButtonType_Image)
                 {
                     // Delete
 
@@ -252,10 +247,10 @@ namespace Cars
             if (LLen > 0.4f)
             {
                 // Move the cursor
-                int But = ButtonType_LeftStick;
+                int But = Button.ButtonType_LeftStick;
                 // Buttons of type 1 match the left stick and type 2 the right, so one stick never
                 // triggers the other's button.
-                if (bRight) But = ButtonType_RightStick;
+                if (bRight) But = Button.ButtonType_RightStick;
 
                 for (Button but = buttonList; but != null; but = but.Next)
                 {

@@ -114,7 +114,7 @@ namespace Cars
             if (nextPopup != null)
                 return base.PassButtonPress(button, gameTime);
             
-            if (numSelections > 0 && button == 0)
+            if (numSelections > 0 && button == Button.ButtonType_A)
             {
                 if (currentSelected == retryIdx)
                 {

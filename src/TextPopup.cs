@@ -223,7 +223,7 @@ namespace Cars
                                 // Immovable button
                                 float x = (float)(rectangle.X + 13) + f.MeasureString(lines[thisLine]).X;
                                 Button but = new Button(this);
-                                but.Type = ButtonType_Image;
+                                but.Type = Button.ButtonType_Image;
                                 if (s == "(A)") but.Image = Images.ButtonA;
                                 else if (s == "(B)") but.Image = Images.ButtonB;
                                 else if (s == "(X)") but.Image = Images.ButtonX;
