@@ -359,7 +359,7 @@ namespace Cars
                     FixtureFactory.AttachCircle(circleRadius * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS, 
                         circleDensity, chasis, localCentre * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS, this);
                 }
-                chasis.CollisionCategories = (Category)Category.Cat2;
+                chasis.CollisionCategories = Category.Cat2;
 
 
                 val = stream.ReadLine();
@@ -467,7 +467,7 @@ namespace Cars
             switch (props.RotationControlType)
             {
                 // Self correcting
-                case 0:
+                case CarProperties.ROTATION_CONTROL_TYPE_AUTO:
                     {
                         float torque = 0;
                         selfRightTimer += time;
@@ -508,9 +508,9 @@ namespace Cars
 
                         break;
                     }
-                case 1:
+                case CarProperties.ROTATION_CONTROL_TYPE_DIRECTION:
                     break;
-                case 2:
+                case CarProperties.ROTATION_CONTROL_TYPE_MANUAL:
                     {
                         // Dual stick control of rotation
                         if (XInputHelper.GamePads[G.ControllerIdx].IsConnected())
@@ -605,7 +605,7 @@ namespace Cars
             if (XInputHelper.GamePads[G.ControllerIdx].IsConnected() == true)
             {
                 float X = 0.0f;
-                if (props.DriveControlType == 0)
+                if (props.DriveControlType == CarProperties.DRIVE_CONTROL_TYPE_NORMAL)
                 {
                     X = XInputHelper.GamePads[G.ControllerIdx].ThumbStickLeftX;
                 }
@@ -625,7 +625,7 @@ namespace Cars
                 }
 
                 // Check for drive type
-                if (props.DriveControlType == 0)
+                if (props.DriveControlType == CarProperties.DRIVE_CONTROL_TYPE_NORMAL)
                 {
                     throttle = X;
                 }
@@ -634,7 +634,7 @@ namespace Cars
                     throttle = throttle + (elapsed * props.ThrottleChangeRate * X);
                 }
 
-                if (props.WeaponType != 0)
+                if (props.WeaponType != CarProperties.WEAPON_TYPE_NONE)
                 {
                     float stickRgtX = XInputHelper.GamePads[G.ControllerIdx].ThumbStickRightX;
                     float stickRgtY = -XInputHelper.GamePads[G.ControllerIdx].ThumbStickRightY;
@@ -659,8 +659,7 @@ namespace Cars
                         }
 
 
-                        int categories = (int)Category.Cat2;
-                        newBullet.SetupProjectile(GetCentrePosition(), shootVel, 25.0f, 1, categories);
+                        newBullet.SetupProjectile(GetCentrePosition(), shootVel, 25.0f, 1, Projectile.FLAG_HITENEMY);
                         newBullet.LifeSpan = 60.0f;
                        
                         G.MainScreen.AddDynamicObject(newBullet);

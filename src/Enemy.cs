@@ -272,9 +272,8 @@ namespace Cars
                     velocity += owner.PhysicsBody.LinearVelocity;
                 }
 
-                int type = 1;
                 proj.SetupProjectile(owner.GetCentrePosition(), velocity, 
-                                     25.0f, 1.0f, type);
+                                     25.0f, 1.0f, Projectile.FLAG_HITPLAYER);
                 proj.LifeSpan = 60f;
 
                 G.MainScreen.AddDynamicObject(proj);

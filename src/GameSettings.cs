@@ -28,8 +28,7 @@ namespace Cars
 
         public EnemyInfo()
         {
-            // Every enemy entry carries TYPE 1 from construction.
-            this.TYPE = 1;
+            TYPE = TYPE_ENEMY;
         }
     }
 

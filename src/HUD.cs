@@ -40,7 +40,7 @@ namespace Cars
         }
         public void DrawHud(SpriteBatch batch, Car car)
         {
-            if (car.Props.DriveControlType == 1)
+            if (car.Props.DriveControlType == CarProperties.DRIVE_CONTROL_TYPE_TARGETSPEED)
                 DrawSpeedBar(batch, car);
             Vector2 origin;
             origin = new Vector2(0f, 0f);

@@ -73,7 +73,7 @@ namespace Cars
 			screenNames = names;
 			numNames = numN;
 			supportsObjects = false;
-			layerIdx = id; // added
+			layerIdx = id;
 			numParticles = 0;
 			particleString = "Particle";
 			particleSpeed = 100.0f;
@@ -131,7 +131,7 @@ namespace Cars
 			PlacementInfo info = G.GameSettings.FindPlacement(lookup);
 			if ( info == null ) return; // no object to add
 			Vector2 physicsPos = G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS * GraphicsPos;
-			if ( info.TYPE == 0 ) // physics item
+			if ( info.TYPE == PlacementInfo.TYPE_PHYSICS )
 			{
 				PhysicsInfo pinfo = (PhysicsInfo)info;
 				Physics ph = new Physics();
@@ -140,7 +140,7 @@ namespace Cars
 				AddToObjectList( idx, ph );
 				return;
 			}
-			if ( info.TYPE == 1 ) // enemy item
+			if ( info.TYPE == PlacementInfo.TYPE_ENEMY )
 			{
 				EnemyInfo einfo = (EnemyInfo)info;
 				Enemy enemy = new Enemy();
@@ -180,7 +180,7 @@ namespace Cars
 			if ( idxAddedToWorld[i] ) return; // already there
 			anchorBody[i] = BodyFactory.CreateCompoundPolygon( G.MainScreen.World, collisionList[screenIdxs[i]], 10.0f );
 			anchorBody[i].CollisionCategories = ((Category)collisionType);
-			anchorBody[i].CollidesWith = ((Category)Int32.MaxValue);
+			anchorBody[i].CollidesWith = Category.All;
 			anchorBody[i].Friction = 1.0f;
 			anchorBody[i].Position = new Vector2( 1280.0f * G.GameSettings.SCALE_GRAPHICS_TO_PHYSICS *  i, 0.0f );
 			if ( supportsObjects && objectLists[i] == null ) AddPlacementObjects(i); // objects stay in the world when the screen goes
