@@ -47,7 +47,7 @@ namespace Cars
         int numThrottleMaps = 0;
         float timeBetweenBullets=0.3f;
         float bulletTimer = 0.0f;
-        float wheelBrokemTimer = 0.0f;
+        float wheelBrokenTimer = 0.0f;
         int collidesWith;
         float selfRightTimer = 0.0f;
         float health = 5.0f;
@@ -88,7 +88,7 @@ namespace Cars
                 springs[c].MotorSpeed = 0; 
             }
             throttle = 0;
-            wheelBrokemTimer = 0.0f;
+            wheelBrokenTimer = 0.0f;
             health = props.MaxHealth;
 
             G.BestTimes.NextCar++;
@@ -571,20 +571,20 @@ namespace Cars
 
             if (BrokenTest[0] > props.WheelBrokenDistance || BrokenTest[1] > props.WheelBrokenDistance)
             {
-                wheelBrokemTimer += elapsed;
+                wheelBrokenTimer += elapsed;
                 wheels[0].CollidesWith = (Category)0;
                 wheels[1].CollidesWith = (Category)0;
 
-                if (wheelBrokemTimer > props.WheelBrokenResetTime)
+                if (wheelBrokenTimer > props.WheelBrokenResetTime)
                 {
                     Respawn();
                 }
             }
             else
             {
-                if (wheelBrokemTimer > 0)
+                if (wheelBrokenTimer > 0)
                 {
-                    wheelBrokemTimer -= elapsed;
+                    wheelBrokenTimer -= elapsed;
                 }
             }
         } // End of CheckBroken (...)

@@ -387,8 +387,7 @@ namespace Cars
                 return output;
             }
 
-            float hundredthijkhl = secsF * 100;
-            int hundredth = (int)hundredthijkhl;
+            int hundredth = (int)(secsF * 100);
             int secs = (int)secsF;
 
             int remain = hundredth - secs * 100;

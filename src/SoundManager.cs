@@ -18,7 +18,7 @@ namespace Cars
         public const int VOICE_GO = 13;
         public const int VOICE_BUY = 14;
         public const int VOICE_WOO1 = 15;
-        public const int VOICE_MOVELEVELS = 16;
+        public const int VOICE_MORELEVELS = 16;
         public const int VOICE_WHISTLE = 17;
         public const int VOICE_YEAHBABY = 18;
         public const int VOICE_OW1 = 19;
@@ -45,7 +45,7 @@ namespace Cars
 
         private SoundEffectInstance playingVoice;
         private int voiceQueueLength;
-        private int[] voiceQueue = new int[3];
+        private int[] voiceQueue = new int[VOICE_QUEUE_LENGTH];
         private float[] voiceDelays = new float[NUM_VOICES];
         private float[] voiceTimers = new float[NUM_VOICES];
         private float voiceCountdown;
@@ -108,7 +108,7 @@ namespace Cars
 
             voices[VOICE_BUY] = soundContent.Load<SoundEffect>("Voice/buy");
             voices[VOICE_WOO1] = soundContent.Load<SoundEffect>("Voice/woo1");
-            voices[VOICE_MOVELEVELS] = soundContent.Load<SoundEffect>("Voice/morelevels");
+            voices[VOICE_MORELEVELS] = soundContent.Load<SoundEffect>("Voice/morelevels");
             voices[VOICE_WHISTLE] = soundContent.Load<SoundEffect>("Voice/whistle");
             voices[VOICE_YEAHBABY] = soundContent.Load<SoundEffect>("Voice/yeahbaby");
             voices[VOICE_OW1] = soundContent.Load<SoundEffect>("Voice/ow1");
