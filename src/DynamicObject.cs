@@ -106,7 +106,7 @@ namespace Cars
 
         public override void Draw(SpriteBatch batch, int drawoffset)
         {
-            Vector2 xoff = new Vector2((float)drawoffset, 0.0f);
+            Vector2 xoff = new Vector2(drawoffset, 0.0f);
             batch.Draw(anim.FrameTextures[currentFrame], GetDrawPosition() - xoff, null, Color.White, rotation, new Vector2(0.0f, 0.0f), 1.0f, SpriteEffects.None, 0.0f);
         }
     }

@@ -378,12 +378,12 @@ namespace Cars
 
             if (fadeLevel < 1)
             {
-                AlphaByte = (byte)(((float)(1.0f - fadeLevel) / 1.0F * 255));
+                AlphaByte = (byte)((1.0f - fadeLevel) / 1.0F * 255);
             }
             
             if (fadeOutLevel < 1 )
             {
-                AlphaByte = (int)(((float)(1.0f - fadeOutLevel) / 1.0F * 255));
+                AlphaByte = (int)((1.0f - fadeOutLevel) / 1.0F * 255);
             }
 
             batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);

@@ -407,7 +407,7 @@ namespace Cars
 
         public static string ScoreLevelsToString(int score)       
         {
-            int lev = (int)(score / 1000000);
+            int lev = score / 1000000;
             string output = "" + lev;
             return output;
         }
@@ -416,7 +416,7 @@ namespace Cars
         public static string ScoreToString(int score)
         {
             
-            int lev = (int)(score / 1000000);
+            int lev = score / 1000000;
             score -= 1000000 * lev;
 
             float secsF = score * 0.01f;

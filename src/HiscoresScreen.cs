@@ -361,12 +361,12 @@ namespace Cars
             int AlphaByte = 255;
             if (fadeLevel < 1)
             {
-                AlphaByte = (byte)((float)fadeLevel / 1 * 255);
+                AlphaByte = (byte)(fadeLevel / 1 * 255);
             }
 
             if (fadeOutLevel < 10)
             {
-                AlphaByte = (int)((float)fadeOutLevel / 1 * 255);
+                AlphaByte = (int)(fadeOutLevel / 1 * 255);
             }
 
             G.Device.Clear(Color.White);

@@ -114,7 +114,6 @@ namespace Cars
         public void LoadCollisionInfo(int levelID)
         {
             string dirname = G.ContentManager.RootDirectory + "/" + "Level/";
-            String filename = "CollisionInfo_" + levelID;
             string file = dirname + "CollisionInfo_" + levelID + ".dat";
             using (StreamReader reader = new StreamReader(file))
             {

@@ -359,7 +359,7 @@ namespace Cars
 
 		public void Draw(int drawOffset)
 		{
-			lastOffset = (float)drawOffset;
+			lastOffset = drawOffset;
 			// draw ever frame item
 			if( blendType == 0 ) spriteBatch.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );
 			else spriteBatch.Begin( SpriteSortMode.Deferred, BlendState.Additive );

@@ -226,8 +226,7 @@ namespace Cars
                     else
                     {
                         fadeOutLevel = 1f;
-                        int caseSwitch = (int)currentSelected;
-                        switch (caseSwitch)
+                        switch (currentSelected)
                         {
                             case 8:
                                 backFadeType = BACK_FADE_BLACK;

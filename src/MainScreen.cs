@@ -426,7 +426,7 @@ namespace Cars
                     int medal = 3;
                     // process medals here...
                     retryPop = new RetryPopup(Images.RetryBackground, TimeToString(), 0, medal);
-                    bool bHi = G.TheGame.SetLevelResult(7, Convert.ToSingle(G.TheGame.FinalChallengeTime + goTimer), medal);
+                    bool bHi = G.TheGame.SetLevelResult(7, G.TheGame.FinalChallengeTime + goTimer, medal);
                     StartParticles(bHi, medal);
                     return;
                 }
@@ -544,7 +544,7 @@ namespace Cars
                 // How to detect a full loop... a combination of angle/speed/height.... we'll see - Is OK.
                 if (playerCar.Chasis.Position.Y < 50)
                 {
-                    if (playerCar.Chasis.Rotation > 1.5707964f || playerCar.Chasis.Rotation < -1.5707964f)
+                    if (playerCar.Chasis.Rotation > MathHelper.PiOver2 || playerCar.Chasis.Rotation < -MathHelper.PiOver2)
                     {
                         loopDetectTimer = 2.0f;
                         if (G.SoundManager.LowVolumeTime < 0 && retryPop == null) // don't get in the way of the 'go' clip - althought not much one
@@ -780,7 +780,7 @@ namespace Cars
                 if (offset2 > 1.0f)
                     offset2 = 1.0f;
 
-                float t = ((float)offset2) * targetX-80f;
+                float t = offset2 * targetX-80f;
                 float mx = t * G.GameSettings.SCALE_PHYSICS_TO_GRAPHICS - offset;
                 if (mx < -100 || mx > 1280 + 100)
                     continue;
@@ -825,7 +825,7 @@ namespace Cars
                 thisX -= 100;
             }
             Vector2 _FontOrigin = new Vector2(0, 0);
-            Vector2 cursor = new Vector2((float)thisX, 200.0f);
+            Vector2 cursor = new Vector2(thisX, 200.0f);
             batch.DrawString(Images.FontMenuTitle, what, cursor, col, 0, _FontOrigin, 1, SpriteEffects.None, 0.5f);
         }
 

@@ -135,7 +135,7 @@ namespace Cars
                     controlBody.Rotation = (float)Math.Acos(dir.X);
                 else
                     controlBody.Rotation = (float)(2*Math.PI - Math.Acos(dir.X));
-                rotation = (float)controlBody.Rotation;
+                rotation = controlBody.Rotation;
             }
             timeremaining -= ela;
             if (timeremaining < 0)

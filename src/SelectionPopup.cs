@@ -58,10 +58,10 @@ namespace Cars
                 }
                 else
                 {
-                    float XAbs = (float)Math.Abs(Y);
+                    float YAbs = Math.Abs(Y);
                     // Only the vertical axis is read, and only beyond half deflection; pushing up
                     // lowers the index.
-                    if (XAbs > 0.5f)
+                    if (YAbs > 0.5f)
                     {
                         if (Y > 0.0f)
                         {

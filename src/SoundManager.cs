@@ -119,8 +119,6 @@ namespace Cars
 
         public void ChangeVolume(float vol)
         {
-            float mod = 1.0f;
-            vol *= mod;
             if (playingVolume != vol)
             {
                 changeVolume = vol;
@@ -138,15 +136,11 @@ namespace Cars
 
         public void PlaySFX(int effect, float vol)
         {
-            float mod = 1.0f;
-            vol *= mod;
             Sfxs[effect].Play(vol, 0, 0);
         }
 
         public void PlayBackground(int idx, float fadetime, float vol, bool loop)
         {
-            float mod = 1.0f;
-            vol *= mod;
             if (playingBackground != null)
             {
                 if (idx == playingBackIdx)
@@ -201,9 +195,8 @@ namespace Cars
                 playingVoice.Stop();
                 playingVoice.Dispose();
             }
-            float vol = 1;
             playingVoice = voices[voiceQueue[0]].CreateInstance();
-            playingVoice.Volume = vol;
+            playingVoice.Volume = 1;
             playingVoice.Play();
             voiceQueueLength--;
             voiceCountdown = 1f;

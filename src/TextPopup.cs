@@ -221,7 +221,7 @@ namespace Cars
                             if ((s == "(A)") || (s == "(B)") || (s == "(X)") || (s == "(Y)") || (s == "(START)"))
                             {
                                 // Immovable button
-                                float x = (float)(rectangle.X + 13) + f.MeasureString(lines[thisLine]).X;
+                                float x = rectangle.X + 13 + f.MeasureString(lines[thisLine]).X;
                                 Button but = new Button(this);
                                 but.Type = Button.ButtonType_Image;
                                 if (s == "(A)") but.Image = Images.ButtonA;
