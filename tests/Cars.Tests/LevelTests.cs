@@ -73,6 +73,13 @@ namespace Cars.Tests
             }
         }
 
+        // A property of the level being played; the level and its manager are internal to the game.
+        static object LevelProperty(string name)
+        {
+            object levels = TestSetup.Private(G.MainScreen, "levels");
+            object level = levels.GetType().GetProperty("TheLevel").GetValue(levels);
+            return level.GetType().GetProperty(name).GetValue(level);
+        }
 
         [Fact]
         public void LevelOneDrivesThroughItsHintsToTheFinishAndEarnsTheMedalItsTimesGive()
@@ -82,8 +89,7 @@ namespace Cars.Tests
                 G game = Start();
                 G.BestTimes.HintsCompleted = 0;
                 game.StartGame(1);
-                object level = TestSetup.Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(TestSetup.Private(G.MainScreen, "levels"));
-                float[] medalTimes = (float[])level.GetType().GetProperty("MedalTimes").GetValue(level);
+                float[] medalTimes = (float[])LevelProperty("MedalTimes");
                 Assert.True(medalTimes[0] > medalTimes[1] && medalTimes[1] > medalTimes[2]);
 
                 Drive(game, 1, () => G.BestTimes.Times[0] > 0, 60 * 400);
@@ -143,8 +149,7 @@ namespace Cars.Tests
                 G.BestTimes.HintsCompleted = 13;
                 game.StartGame(3);
                 Drive(game, 3, () => G.MainScreen.PlayerCar.Position.X > 470, 60 * 30);
-                object level = TestSetup.Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(TestSetup.Private(G.MainScreen, "levels"));
-                LevelLayer objects = ((LevelLayer[])level.GetType().GetProperty("Layers").GetValue(level))[4];
+                LevelLayer objects = ((LevelLayer[])LevelProperty("Layers"))[4];
                 // Screen 2's image holds the crate and screen 4's the floating and the following enemy.
                 Assert.Equal("Physics", ((Placement[])TestSetup.Private(objects, "objectLists"))[2].GetType().Name);
                 Enemy[] enemies = { null, null };
@@ -234,8 +239,7 @@ namespace Cars.Tests
             {
                 G game = Start();
                 game.StartGame(1);
-                object level = TestSetup.Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(TestSetup.Private(G.MainScreen, "levels"));
-                LevelLayer[] layers = (LevelLayer[])level.GetType().GetProperty("Layers").GetValue(level);
+                LevelLayer[] layers = (LevelLayer[])LevelProperty("Layers");
                 bool[] added = (bool[])TestSetup.Private(layers[0], "idxAddedToWorld");
                 // At the start (x 80) the screens within 1.5 screens either side are in the world.
                 Assert.Equal(new[] { true, true, true, false }, added[0..4]);
@@ -252,8 +256,7 @@ namespace Cars.Tests
 
                 // A screen that comes back does not place its objects a second time.
                 game.StartGame(3);
-                level = TestSetup.Private(G.MainScreen, "levels").GetType().GetProperty("TheLevel").GetValue(TestSetup.Private(G.MainScreen, "levels"));
-                LevelLayer objects = ((LevelLayer[])level.GetType().GetProperty("Layers").GetValue(level))[4];
+                LevelLayer objects = ((LevelLayer[])LevelProperty("Layers"))[4];
                 Placement crate = ((Placement[])TestSetup.Private(objects, "objectLists"))[2];
                 objects.CheckScreenAddRemove(1000);
                 objects.CheckScreenAddRemove(80);
