@@ -23,7 +23,8 @@ namespace Cars
     public class ImagePlayer : Popup
     {
         /// <summary>
-        /// Receives ButtonClicked(Button.ButtonType_ImageTimer, this) once the last picture has finished.
+        /// Receives ButtonClicked(Button.ButtonType_ImageTimer, this) once the last picture has
+        /// finished.
         /// </summary>
         protected Messenger messageTo;
         protected string imageDirectory;
